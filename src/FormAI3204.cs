@@ -165,15 +165,13 @@ namespace ZALRIVIA.Selsadex
                     String[] strLines = tsString.Split(new Char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     for (p = 0; p < strLines.Length; p++)
                     {
-                        // This test must accept the same lines GetCmdFromText does, or the count
-                        // and the parsed list fall out of step and a different command runs. For
-                        // example, "w,30,00" parses as a command but is not counted here.
-                        if (strLines[p].Trim().StartsWith("w ")
-                            || strLines[p].Trim().StartsWith("W ")
-                            || strLines[p].Trim().StartsWith("d ")
-                            || strLines[p].Trim().StartsWith("D ")
-                            || strLines[p].Trim().StartsWith("r ")
-                            || strLines[p].Trim().StartsWith("R "))
+                        // Accepts the same lines GetCmdFromText does, so the count and the parsed
+                        // list stay in step: longer than three characters once trimmed, w, d or r
+                        // first, and a w line with a second field, spaces or commas between.
+                        String line = strLines[p].Trim();
+                        if (line.Length > 3 && "wWdDrR".IndexOf(line[0]) >= 0
+                            && (Char.ToLower(line[0]) != 'w'
+                                || line.Split(new Char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Length > 1))
                             cmdIndex++;
                     }
                 }

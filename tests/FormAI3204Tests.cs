@@ -154,6 +154,20 @@ namespace ZALRIVIA.Selsadex.Tests
         }
 
         [Fact]
+        public void CursorCommandRunsTheCommandOnTheCursorsLine()
+        {
+            Open(1);
+            RichTextBox box = (RichTextBox)Find("richTextBox_RealTimeCmd");
+            box.Text = "w,30,05,11\nw 30 06 22\nr 30 06";
+            box.SelectionStart = box.Text.Length;
+            Assert.StartsWith("读取地址06: 返回值=", Click("button1"));
+            box.Text = "d 5\nw 30 05 11\nr 30 05";
+            box.SelectionStart = box.Text.IndexOf("w 30");
+            box.ContextMenuStrip.Items[0].PerformClick();
+            Assert.Equal("W:05 11 ->完成!", Find("richTextBox_Msg").Text.Trim());
+        }
+
+        [Fact]
         public void ExitClosesTheWindow()
         {
             Open(0);
