@@ -12,7 +12,7 @@ namespace ZALRIVIA.Selsadex.Tests
         [Fact]
         public void LoadCmdListsLinesAndNamesTheBadLine()
         {
-            String path = Path.Combine(Path.GetTempPath(), "ai3204-load.txt");
+            String path = Path.Combine(Path.GetTempPath(), "ai3204-parse.txt");
             AI3204I2C port = new AI3204I2C { UsedPort = new PCUSBI2CPort() };
             File.WriteAllText(path, "W,30,00,01\r\nd 300\r\n");
             Assert.True(port.LoadCmd(path));

@@ -14,6 +14,9 @@ namespace ZALRIVIA.Selsadex.Tests
     /// </summary>
     public class FormAI3204Tests : IDisposable
     {
+        // The default command file as the build copies it beside the program.
+        static readonly String ShippedFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AI3204File", "TI3204.txt");
+
         FormAI3204 _form;
 
         void Open(int portType)
@@ -95,11 +98,9 @@ namespace ZALRIVIA.Selsadex.Tests
         [Fact]
         public void SelectedFileIsShown()
         {
-            String path = Path.Combine(Path.GetTempPath(), "ai3204-select.txt");
-            File.WriteAllText(path, "w 30 0A 42\n");
             Open(0);
-            SelectFile(path);
-            Assert.Equal(path, Find("textBox_FileName").Text);
+            SelectFile(ShippedFile);
+            Assert.Equal(ShippedFile, Find("textBox_FileName").Text);
         }
 
         [Fact]
@@ -126,7 +127,7 @@ namespace ZALRIVIA.Selsadex.Tests
         public void DefaultFileRunsOnSend()
         {
             Open(1);
-            SelectFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AI3204File", "TI3204.txt"));
+            SelectFile(ShippedFile);
             ((Button)Find("button_LoadFile")).PerformClick();
             String msg = Click("button_Send");
             Assert.Contains("延时10毫秒 ->完成!", msg);
