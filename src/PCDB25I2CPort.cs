@@ -33,6 +33,15 @@ namespace ZALRIVIA.Selsadex
             SetLine(SclBit, false);
         }
 
+        // One clock with SDA released; true when SDA reads high while SCL is high.
+        bool ClockIn()
+        {
+            SetLine(SclBit, true);
+            bool high = SdaHigh();
+            SetLine(SclBit, false);
+            return high;
+        }
+
         public override int Init()
         {
             SetLine(SclBit, true);
@@ -68,10 +77,7 @@ namespace ZALRIVIA.Selsadex
                 Clock();
             }
             SetLine(SdaBit, true);
-            SetLine(SclBit, true);
-            bool ack = !SdaHigh();
-            SetLine(SclBit, false);
-            return ack;
+            return !ClockIn();
         }
 
         protected override Byte ReadByte(bool ack)
@@ -80,9 +86,7 @@ namespace ZALRIVIA.Selsadex
             SetLine(SdaBit, true);
             for (int i = 0; i < 8; i++)
             {
-                SetLine(SclBit, true);
-                data = (data << 1) | (SdaHigh() ? 1 : 0);
-                SetLine(SclBit, false);
+                data = (data << 1) | (ClockIn() ? 1 : 0);
             }
             SetLine(SdaBit, !ack);
             Clock();
