@@ -70,6 +70,8 @@ namespace ZALRIVIA.Selsadex
             // Repaints the cleared box now, because the load or run below blocks the UI thread
             // until it ends.
             richTextBox_LoadCmd.Refresh();
+            // Loads the path in the box, whether typed there or set by the "..." dialog.
+            port.FileName = textBox_FileName.Text;
             port.LoadCmd();
             richTextBox_LoadCmd.Text = port.ErrorMsg;
             button_LoadFile.Enabled = true;

@@ -112,6 +112,11 @@ namespace ZALRIVIA.Selsadex.Tests
             SelectFile(path);
             ((Button)Find("button_LoadFile")).PerformClick();
             Assert.Equal("w 30 0A 42", Find("richTextBox_LoadCmd").Text.Trim());
+            // A path typed into the box is the one loaded.
+            Find("textBox_FileName").Text = ShippedFile;
+            ((Button)Find("button_LoadFile")).PerformClick();
+            Assert.Contains("r 30 05", Find("richTextBox_LoadCmd").Text);
+            Find("textBox_FileName").Text = path;
             File.Delete(path);
             bool said = false;
             OnNextDialog(box =>
