@@ -29,10 +29,9 @@ namespace ZALRIVIA.Selsadex
 
         public AI3204I2C()
         {
-            String ts = Application.StartupPath;
             // Replaces the path from the field initializer; LoadCmd() with no argument opens this
             // file.
-            _cmdfileName = ts + @"\AI3204File\TI3204.txt";
+            _cmdfileName = Application.StartupPath + @"\AI3204File\TI3204.txt";
         }
 
         public I2CPortBase UsedPort
@@ -216,7 +215,6 @@ namespace ZALRIVIA.Selsadex
         {
             int lenght;
             Byte[] data;
-            String tsStr;
 
             switch ((char)cmd[0])
             {
@@ -228,8 +226,7 @@ namespace ZALRIVIA.Selsadex
                     _usedPort.Stop();
                     if (lenght < 0)
                     {
-                        tsStr = bytesToString(data, 0);
-                        _errorMsg += "发送命令错误,内容为:" + tsStr + "," + _usedPort.ErrorMsg;
+                        _errorMsg += "发送命令错误,内容为:" + bytesToString(data, 0) + "," + _usedPort.ErrorMsg;
                         return false;
                     }
                     _errorMsg += "W:" + bytesToString(data, 0);
@@ -248,8 +245,7 @@ namespace ZALRIVIA.Selsadex
                     lenght = _usedPort.Write(data);
                     if (lenght < 0)
                     {
-                        tsStr = bytesToString(data, 0);
-                        _errorMsg += "发送命令错误,内容为:" + tsStr + "," + _usedPort.ErrorMsg;
+                        _errorMsg += "发送命令错误,内容为:" + bytesToString(data, 0) + "," + _usedPort.ErrorMsg;
                         // Stop before returning so the bus is released after a failed register
                         // write.
                         _usedPort.Stop();
@@ -263,8 +259,7 @@ namespace ZALRIVIA.Selsadex
                     _usedPort.Stop();
                     if (lenght < 0)
                     {
-                        tsStr = bytesToString(data, 0);
-                        _errorMsg += "读取命令错误,内容为:" + tsStr + "," + _usedPort.ErrorMsg;
+                        _errorMsg += "读取命令错误,内容为:" + bytesToString(data, 0) + "," + _usedPort.ErrorMsg;
                         return false;
                     }
                     cmd = data;
