@@ -234,7 +234,7 @@ namespace ZALRIVIA.Selsadex
                 case 'd':
                     // Rebuilds the unsigned 16-bit value, up to 65535 ms. The calling thread
                     // blocks for the whole delay.
-                    int delay = ((((int)cmd[2]) << 8) | cmd[1]);
+                    int delay = (cmd[2] << 8) | cmd[1];
                     Thread.Sleep(delay);
                     _errorMsg += " 延时" + delay.ToString() + "毫秒";
                     break;
